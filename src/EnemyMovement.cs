@@ -53,7 +53,7 @@ public class EnemyMovement : MonoBehaviour
             // Если это последняя точка (выход из лабиринта)
             if (currentWaypointIndex >= waypoints.Count)
             {
-                Destroy(gameObject);
+                ReachEndOfPath();
             }
         }
     }
