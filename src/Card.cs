@@ -112,7 +112,7 @@ public class Card : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
         }
         else
         {
-            Debug.Log($"❌ Не удалось установить ловушку!");
+            Debug.Log("❌ Не удалось установить ловушку!");
         }
 
         CleanupPreview();
@@ -126,7 +126,7 @@ public class Card : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
         
         if (diffX > 0.01f || diffY > 0.01f)
         {
-            Debug.Log($"❌ Позиция не ровно на клетке!");
+            Debug.Log("❌ Позиция не ровно на клетке!");
             return false;
         }
 
@@ -149,7 +149,7 @@ public class Card : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
                         {
                             if (towerCol.CompareTag("Tower") || towerCol.CompareTag("Spikes"))
                             {
-                                Debug.Log($"❌ Здесь уже есть ловушка!");
+                                Debug.Log("❌ Здесь уже есть ловушка!");
                                 return false;
                             }
                         }
@@ -159,14 +159,14 @@ public class Card : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
                     }
                     else
                     {
-                        Debug.Log($"❌ Это стена, нельзя ставить!");
+                        Debug.Log("❌ Это стена, нельзя ставить!");
                         return false;
                     }
                 }
             }
         }
 
-        Debug.Log($"❌ Здесь нет клетки!");
+        Debug.Log("❌ Здесь нет клетки!");
         return false;
     }
 

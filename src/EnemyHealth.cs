@@ -62,7 +62,7 @@ public class EnemyHealth : MonoBehaviour
             return;
             
         isDead = true;
-        Debug.Log($"💀 Враг убит!");
+        Debug.Log("💀 Враг убит!");
         Destroy(gameObject);
     }
 }
